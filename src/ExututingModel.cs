@@ -1,0 +1,51 @@
+using LORVETRO.Sync2.PublicFolderSync.Models;
+using System;
+using System.Collections.Generic;
+
+namespace LORVETRO.Sync2.PublicFolderSync
+{
+    /// <summary>
+    /// Builds one ItemPair from a saved pair model with the supplied callback, which resolves each
+    /// side against that side's entry list.
+    /// </summary>
+    public class ExututingModel : IExecuting
+    {
+
+        private ItemPairModel model;
+        private System.Func<ItemModel, List<Tuple<string, DateTime>>, FolderModel, LORVETRO.PublicFolder.Interfaces.IItem> check;
+        private List<Tuple<string, DateTime>> localEntries;
+        private List<Tuple<string, DateTime>> publicEntries;
+        private FolderModel localModel;
+        private FolderModel publicModel;
+        public ExututingModel(
+            ItemPairModel model, 
+            List<Tuple<string, DateTime>> localEntries,
+            List<Tuple<string, DateTime>> publicEntries,
+            FolderModel localModel, 
+            FolderModel publicModel, 
+            Func<ItemModel, List<Tuple<string, DateTime>>, FolderModel, LORVETRO.PublicFolder.Interfaces.IItem> someCallBack)
+        {
+            this.model = model;
+            this.check = someCallBack;
+           this.localEntries = localEntries;
+            this.publicEntries = publicEntries;
+            this.localModel = localModel;
+            this.publicModel = publicModel;
+        }
+        public object ExecutionFunc()
+        {
+            PublicFolder.Interfaces.IItem item1 = null;
+            PublicFolder.Interfaces.IItem temp = null;
+            var p1Task = check.Invoke(model.LocalItem, localEntries, localModel);
+            temp = p1Task;
+            // The public side is resolved only when the local side succeeded; a null on either
+            // side throws instead of returning a half pair.
+            if (p1Task != null && (item1 = check.Invoke(model.PublicItem, publicEntries, publicModel)) != null)
+            {
+                var pair = new PublicFolder.Interfaces.ItemPair(temp, item1, model.ID);
+                return pair;
+            }
+            throw new ArgumentNullException("Failed to create a pair");
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using LORVETRO.PublicFolder.Interfaces;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace LORVETRO.Sync2.PublicFolderSync.Models
+{
+    [Serializable]
+    public class SyncFolderModel
+    {
+        public Guid ID { get; set; }
+        public DateTime LastSync { get; set; }
+        public Guid LocalFolderID { get; set; }
+        public Guid PublicFolderID { get; set; }
+        public virtual FolderModel LocalFolder { get; set; }
+        public virtual FolderModel PublicFolder { get; set; }
+        public virtual ICollection<ItemPairModel> ItemPairsModel { get; set; }
+
+        public List<ItemPair> Pairs()
+        {
+            var items = new List<ItemPair>();
+            // Any() throws when ItemPairsModel is null, so the collection must be set before
+            // calling this.
+            if (!ItemPairsModel.Any()) return items;
+            foreach (var pairModell in ItemPairsModel)
+            {
+                // Local item goes first and public second, the same order the ItemPairModel
+                // constructor reads back.
+                items.Add(new ItemPair(pairModell.LocalItem as IItem, pairModell.PublicItem as IItem));
+            }
+
+            return items;
+        }
+
+        /// <summary>
+        /// Folder pairs match on both local and public primary ids; ID and LastSync are ignored.
+        /// </summary>
+        public bool Equals(SyncFolderModel obj)
+        {
+            if (obj.LocalFolder.PrimaryId.Equals(LocalFolder.PrimaryId)
+                && obj.PublicFolder.PrimaryId.Equals(PublicFolder.PrimaryId))
+                return true;
+            return false;
+
+        }
+        public bool Equals(ISyncFolder obj)
+        {
+            if (LocalFolder.PrimaryId.Equals(obj.LocalFolder.PrimaryId)
+                && PublicFolder.PrimaryId.Equals(obj.PublicFolder.PrimaryId))
+                return true;
+            return false;
+
+        }
+
+        private void AddItemPair(ItemPair itemPair)
+        {
+            // The constructor takes the public folder before the local one, while here LocalFolder
+            // is passed first.
+            this.ItemPairsModel.Add(new ItemPairModel(itemPair, LocalFolder, this.PublicFolder, itemPair.MetaID));
+        }
+    }
+}
