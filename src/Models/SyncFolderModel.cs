@@ -16,6 +16,17 @@ namespace LORVETRO.Sync2.PublicFolderSync.Models
         public virtual FolderModel PublicFolder { get; set; }
         public virtual ICollection<ItemPairModel> ItemPairsModel { get; set; }
 
+        public SyncFolderModel(ISyncFolder syncFolder)
+        {
+            ID = syncFolder.MetaID;
+            LastSync = syncFolder.LastSync;
+            LocalFolder = syncFolder.LocalFolder.ToFolderModel();
+            PublicFolder = syncFolder.PublicFolder.ToFolderModel();
+            LocalFolderID = LocalFolder.ID;
+            PublicFolderID = PublicFolder.ID;
+            ItemPairsModel = ItemPairModel.NewItemPairs(syncFolder);
+        }
+
         public List<ItemPair> Pairs()
         {
             var items = new List<ItemPair>();

@@ -1,0 +1,72 @@
+using LORVETRO.PublicFolder.Interfaces;
+using LORVETRO.PublicFolder.OutlookProvider;
+using LORVETRO.PublicFolder.OutlookProvider.Items;
+using LORVETRO.PublicFolder.Sync;
+using LORVETRO.Sync2.PublicFolderSync;
+using LORVETRO.Sync2.PublicFolderSync.Models;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    public class RuleTests
+    {
+        [Theory]
+        [InlineData(1, "Subject")]
+        [InlineData(6, "Body")]
+        [InlineData(9, "Subject,Body")]
+        public void SetDefaultPropsPicksTheListOfTheCode(int code, string expected)
+        {
+            var settings = new SyncSettings("meta");
+
+            settings.SetDefaultProps(code);
+
+            Assert.Equal(expected, string.Join(",", settings.CompareProperties));
+        }
+
+        private static ItemModel Item(string primaryId) => new ItemModel { PrimaryID = primaryId };
+
+        private static FolderModel FolderModel(string primaryId) => new FolderModel { PrimaryId = primaryId };
+
+        [Fact]
+        public void ModelsEqualByPrimaryIdsOnly()
+        {
+            var pair = new ItemPairModel { ID = Guid.NewGuid(), LocalItem = Item("l"), PublicItem = Item("p") };
+
+            Assert.True(pair.Equals(new ItemPairModel { ID = Guid.NewGuid(), LocalItem = Item("l"), PublicItem = Item("p") }));
+            Assert.False(pair.Equals(new ItemPairModel { LocalItem = Item("l"), PublicItem = Item("x") }));
+
+            var folder = new SyncFolder(Guid.NewGuid(), new StoreFolder("l", "store", Guid.NewGuid(), null), new StoreFolder("p", "store", Guid.NewGuid(), null), new List<ItemPair>(), DateTime.Now);
+            var model = folder.ToSyncFolderModel();
+            var other = new SyncFolder(Guid.NewGuid(), new StoreFolder("l", "store", Guid.NewGuid(), null), new StoreFolder("x", "store", Guid.NewGuid(), null), new List<ItemPair>(), DateTime.Now);
+
+            Assert.True(model.Equals(new SyncFolder(Guid.NewGuid(), new StoreFolder("l", "store", Guid.NewGuid(), null), new StoreFolder("p", "store", Guid.NewGuid(), null), new List<ItemPair>(), DateTime.MinValue)));
+            Assert.False(model.Equals(other));
+            Assert.False(model.Equals(other.ToSyncFolderModel()));
+        }
+
+        [Fact]
+        public void ExtensionsRules()
+        {
+            Assert.Null(new List<ISyncFolder>().ToSyncFolderModelList());
+            Assert.Equal(new[] { "a", "b" }, new[] { Tuple.Create(1, "a"), Tuple.Create(2, "b"), Tuple.Create(1, "c") }.DistinctBy(x => x.Item1).Select(x => x.Item2));
+        }
+
+        [Fact]
+        public void ExututingModelBuildsAPairOrThrows()
+        {
+            var model = new ItemPairModel { ID = Guid.NewGuid(), LocalItem = Item("l"), PublicItem = Item("p") };
+            Func<ItemModel, List<Tuple<string, DateTime>>, FolderModel, IItem> resolve =
+                (item, entries, folder) => entries.Any(x => x.Item1 == item.PrimaryID) ? new VirtualItem(item.PrimaryID, item.PrimaryID, null) : null;
+            var entriesOf = new List<Tuple<string, DateTime>> { Tuple.Create("l", DateTime.Now), Tuple.Create("p", DateTime.Now) };
+
+            var pair = (ItemPair)new ExututingModel(model, entriesOf, entriesOf, FolderModel("l"), FolderModel("p"), resolve).ExecutionFunc();
+
+            Assert.Equal(new[] { "l", "p" }, new[] { pair.Item1.PrimaryID, pair.Item2.PrimaryID });
+            Assert.Equal(model.ID, pair.MetaID);
+            Assert.Throws<ArgumentNullException>(() => new ExututingModel(model, entriesOf, new List<Tuple<string, DateTime>>(), FolderModel("l"), FolderModel("p"), resolve).ExecutionFunc());
+        }
+    }
+}
