@@ -25,12 +25,12 @@ namespace LORVETRO.PublicFolder.Settings
 
     public static class DefaultCompareProperties
     {
-        public static List<string> MailProperties => new List<string> { "Subject", "Body" };
-        public static List<string> AppointmentProperties => new List<string> { "Subject", "Body" };
-        public static List<string> TaskProperties => new List<string> { "Subject", "Body" };
-        public static List<string> JournalProperties => new List<string> { "Subject", "Body" };
-        public static List<string> ContactProperties => new List<string> { "Subject" };
-        public static List<string> NoteProperties => new List<string> { "Body" };
-        public static List<string> DefaultProperties => new List<string> { "Subject", "Body" };
+        public static List<string> MailProperties { get; } = new List<string> { "Subject", "Body" };
+        public static List<string> AppointmentProperties { get; } = new List<string> { "Subject", "Body" };
+        public static List<string> TaskProperties { get; } = new List<string> { "Subject", "Body" };
+        public static List<string> JournalProperties { get; } = new List<string> { "Subject", "Body" };
+        public static List<string> ContactProperties { get; } = new List<string> { "Subject" };
+        public static List<string> NoteProperties { get; } = new List<string> { "Body" };
+        public static List<string> DefaultProperties { get; } = new List<string> { "Subject", "Body" };
     }
 }

@@ -1,6 +1,7 @@
 using LORVETRO.PublicFolder.Interfaces;
 using LORVETRO.PublicFolder.OutlookProvider;
 using LORVETRO.PublicFolder.OutlookProvider.Items;
+using LORVETRO.PublicFolder.Settings;
 using LORVETRO.PublicFolder.Sync;
 using LORVETRO.Sync2.PublicFolderSync;
 using LORVETRO.Sync2.PublicFolderSync.Models;
@@ -13,17 +14,17 @@ namespace Tests
 {
     public class RuleTests
     {
-        [Theory]
-        [InlineData(1, "Subject")]
-        [InlineData(6, "Body")]
-        [InlineData(9, "Subject,Body")]
-        public void SetDefaultPropsPicksTheListOfTheCode(int code, string expected)
+        [Fact]
+        public void SetDefaultPropsPicksTheListOfTheCodeAndMailOutsideOneToSix()
         {
             var settings = new SyncSettings("meta");
 
-            settings.SetDefaultProps(code);
-
-            Assert.Equal(expected, string.Join(",", settings.CompareProperties));
+            settings.SetDefaultProps(1);
+            Assert.Same(DefaultCompareProperties.ContactProperties, settings.CompareProperties);
+            settings.SetDefaultProps(6);
+            Assert.Same(DefaultCompareProperties.NoteProperties, settings.CompareProperties);
+            settings.SetDefaultProps(9);
+            Assert.Same(DefaultCompareProperties.MailProperties, settings.CompareProperties);
         }
 
         private static ItemModel Item(string primaryId) => new ItemModel { PrimaryID = primaryId };
