@@ -31,6 +31,9 @@ namespace Tests
 
         private static FolderModel FolderModel(string primaryId) => new FolderModel { PrimaryId = primaryId };
 
+        private static SyncFolder FolderPair(string localId, string publicId) => new SyncFolder(Guid.NewGuid(),
+            new StoreFolder(localId, "store", Guid.NewGuid(), null), new StoreFolder(publicId, "store", Guid.NewGuid(), null), new List<ItemPair>(), DateTime.Now);
+
         [Fact]
         public void ModelsEqualByPrimaryIdsOnly()
         {
@@ -39,13 +42,15 @@ namespace Tests
             Assert.True(pair.Equals(new ItemPairModel { ID = Guid.NewGuid(), LocalItem = Item("l"), PublicItem = Item("p") }));
             Assert.False(pair.Equals(new ItemPairModel { LocalItem = Item("l"), PublicItem = Item("x") }));
 
-            var folder = new SyncFolder(Guid.NewGuid(), new StoreFolder("l", "store", Guid.NewGuid(), null), new StoreFolder("p", "store", Guid.NewGuid(), null), new List<ItemPair>(), DateTime.Now);
-            var model = folder.ToSyncFolderModel();
-            var other = new SyncFolder(Guid.NewGuid(), new StoreFolder("l", "store", Guid.NewGuid(), null), new StoreFolder("x", "store", Guid.NewGuid(), null), new List<ItemPair>(), DateTime.Now);
+            var model = FolderPair("l", "p").ToSyncFolderModel();
 
-            Assert.True(model.Equals(new SyncFolder(Guid.NewGuid(), new StoreFolder("l", "store", Guid.NewGuid(), null), new StoreFolder("p", "store", Guid.NewGuid(), null), new List<ItemPair>(), DateTime.MinValue)));
-            Assert.False(model.Equals(other));
-            Assert.False(model.Equals(other.ToSyncFolderModel()));
+            Assert.True(model.Equals(FolderPair("l", "p")));
+            Assert.True(model.Equals(FolderPair("l", "p").ToSyncFolderModel()));
+            foreach (var other in new[] { FolderPair("l", "x"), FolderPair("x", "p") })
+            {
+                Assert.False(model.Equals(other));
+                Assert.False(model.Equals(other.ToSyncFolderModel()));
+            }
         }
 
         [Fact]
