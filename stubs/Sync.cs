@@ -71,6 +71,7 @@ namespace LORVETRO.PublicFolder.Sync
                 .Where(x => !pairs.Any(y => y.Item1.PrimaryID == x.PrimaryID || y.Item2.PrimaryID == x.PrimaryID))
                 .ToList();
             var done = 0;
+            var total = pairs.Count + unpaired.Count;
 
             foreach (var pair in pairs)
             {
@@ -103,7 +104,7 @@ namespace LORVETRO.PublicFolder.Sync
                         stats.Updated++;
                     }
                 }
-                Report(++done, pairs.Count + unpaired.Count);
+                Report(++done, total);
             }
 
             foreach (var item in unpaired)
@@ -124,7 +125,7 @@ namespace LORVETRO.PublicFolder.Sync
                     if (other != null)
                         syncFolder.PairedItems.Add(isLocal ? new ItemPair(item, other) : new ItemPair(other, item));
                 }
-                Report(++done, pairs.Count + unpaired.Count);
+                Report(++done, total);
             }
 
             syncFolder.LastSync = DateTime.Now;
