@@ -114,6 +114,8 @@ namespace Tests
             Assert.Equal(new[] { "Local", "Public" }, new[] { loaded.LocalFolder.Name, loaded.PublicFolder.Name });
             Assert.Equal("a", loaded.PairedItems.Single().Item1.Name);
             Assert.Equal(modified, loaded.PairedItems.Single().Item2.DateModified);
+            var stored = loaded.ToSyncFolderModel().Pairs().Single();
+            Assert.Equal(new[] { deleted, Path.Combine(Store, "Public", "a.txt") }, new[] { stored.Item1.PrimaryID, stored.Item2.PrimaryID });
 
             File.Delete(deleted);
             await context.LoadContext(Folder("Local"), Folder("Public"));

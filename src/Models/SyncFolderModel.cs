@@ -1,4 +1,5 @@
 using LORVETRO.PublicFolder.Interfaces;
+using LORVETRO.PublicFolder.OutlookProvider.Items;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,7 +38,8 @@ namespace LORVETRO.Sync2.PublicFolderSync.Models
             {
                 // Local item goes first and public second, the same order the ItemPairModel
                 // constructor reads back.
-                items.Add(new ItemPair(pairModell.LocalItem as IItem, pairModell.PublicItem as IItem));
+                items.Add(new ItemPair(new VirtualItem(pairModell.LocalItem.PrimaryID, pairModell.LocalItem.SecondaryID, LocalFolder.ToIFolderAsync()),
+                    new VirtualItem(pairModell.PublicItem.PrimaryID, pairModell.PublicItem.SecondaryID, PublicFolder.ToIFolderAsync())));
             }
 
             return items;
@@ -65,9 +67,7 @@ namespace LORVETRO.Sync2.PublicFolderSync.Models
 
         private void AddItemPair(ItemPair itemPair)
         {
-            // The constructor takes the public folder before the local one, while here LocalFolder
-            // is passed first.
-            this.ItemPairsModel.Add(new ItemPairModel(itemPair, LocalFolder, this.PublicFolder, itemPair.MetaID));
+            this.ItemPairsModel.Add(new ItemPairModel(itemPair, this.PublicFolder, LocalFolder, itemPair.MetaID));
         }
     }
 }
