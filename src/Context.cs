@@ -81,9 +81,9 @@ namespace LORVETRO.Sync2.PublicFolderSync
 
             if (this.SyncFolders.Any(y => y.MetaID.Equals(guid)))
             {
-                var temp = this.SyncFolders.FirstOrDefault(y => y.MetaID.Equals(guid));
+                var syncFolder = this.SyncFolders.FirstOrDefault(y => y.MetaID.Equals(guid));
 
-                temp.PairedItems.UpdatePairs(temp.LocalFolder, temp.PublicFolder);
+                syncFolder.PairedItems.UpdatePairs(syncFolder.LocalFolder, syncFolder.PublicFolder);
             }
             else
             {

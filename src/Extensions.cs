@@ -131,15 +131,15 @@ namespace LORVETRO.Sync2.PublicFolderSync
             return consolidatedItems.ToList();
         }
 
-        public static List<SyncFolderModel> ToSyncFolderModelList(this IEnumerable<ISyncFolder> syncfolder)
+        public static List<SyncFolderModel> ToSyncFolderModelList(this IEnumerable<ISyncFolder> syncFolders)
         {
             // An empty input gives null rather than an empty list.
-            if (!syncfolder.Any())
+            if (!syncFolders.Any())
                 return null;
 
             var syncFolderModels = new List<SyncFolderModel>();
 
-            foreach (var item in syncfolder)
+            foreach (var item in syncFolders)
                 syncFolderModels.Add(item.ToSyncFolderModel());
 
             return syncFolderModels;

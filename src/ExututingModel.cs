@@ -23,10 +23,10 @@ namespace LORVETRO.Sync2.PublicFolderSync
             List<Tuple<string, DateTime>> publicEntries,
             FolderModel localModel, 
             FolderModel publicModel, 
-            Func<ItemModel, List<Tuple<string, DateTime>>, FolderModel, LORVETRO.PublicFolder.Interfaces.IItem> someCallBack)
+            Func<ItemModel, List<Tuple<string, DateTime>>, FolderModel, LORVETRO.PublicFolder.Interfaces.IItem> check)
         {
             this.model = model;
-            this.check = someCallBack;
+            this.check = check;
            this.localEntries = localEntries;
             this.publicEntries = publicEntries;
             this.localModel = localModel;

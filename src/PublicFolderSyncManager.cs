@@ -23,9 +23,9 @@ namespace LORVETRO.Sync2.PublicFolderSync
 
         public PublicFolderSyncManager(
             string rightFolderEntryId,
-            string rightSoreId,
+            string rightStoreId,
             string leftFolderEntryId,
-            string LeftStoreId,
+            string leftStoreId,
             ILogger logger,
             Action<IProgressReporter> progressReporter,
             Guid id,
@@ -44,8 +44,8 @@ namespace LORVETRO.Sync2.PublicFolderSync
             syncSettings = settings ?? new SyncSettings(string.Empty);
             // Each folder gets a new Guid here, so its MetaID differs every run; the context is
             // looked up by the pair Guid from GuidFromFolders instead.
-            rightFolder = RDOFolderByIdProvider.GetIFolderByEntryId(rightFolderEntryId, rightSoreId, Guid.NewGuid(), null);
-            leftFolder = RDOFolderByIdProvider.GetIFolderByEntryId(leftFolderEntryId, LeftStoreId, Guid.NewGuid(), null);
+            rightFolder = RDOFolderByIdProvider.GetIFolderByEntryId(rightFolderEntryId, rightStoreId, Guid.NewGuid(), null);
+            leftFolder = RDOFolderByIdProvider.GetIFolderByEntryId(leftFolderEntryId, leftStoreId, Guid.NewGuid(), null);
             if (leftFolder.MailRetentionPolicy != null)
                 rightFolder.MailRetentionPolicy = leftFolder.MailRetentionPolicy;
             // Not awaited; the context may still be loading when SyncManager is created.

@@ -31,12 +31,12 @@ namespace LORVETRO.Sync2.PublicFolderSync.Models
         /// Builds one model per paired item, keeping each pair's MetaID as its ID so stored pairs
         /// can be matched again later.
         /// </summary>
-        public static List<ItemPairModel> NewItemPairs(ISyncFolder syncFolders)
+        public static List<ItemPairModel> NewItemPairs(ISyncFolder syncFolder)
         {
             var items = new List<ItemPairModel>();
-            foreach (var pairedItem in syncFolders.PairedItems)
+            foreach (var pairedItem in syncFolder.PairedItems)
             {
-                items.Add(new ItemPairModel(pairedItem, syncFolders.PublicFolder.ToFolderModel(), syncFolders.LocalFolder.ToFolderModel(), pairedItem.MetaID));
+                items.Add(new ItemPairModel(pairedItem, syncFolder.PublicFolder.ToFolderModel(), syncFolder.LocalFolder.ToFolderModel(), pairedItem.MetaID));
             }
             return items;
 

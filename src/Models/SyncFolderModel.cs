@@ -34,12 +34,12 @@ namespace LORVETRO.Sync2.PublicFolderSync.Models
             // Any() throws when ItemPairsModel is null, so the collection must be set before
             // calling this.
             if (!ItemPairsModel.Any()) return items;
-            foreach (var pairModell in ItemPairsModel)
+            foreach (var pairModel in ItemPairsModel)
             {
                 // Local item goes first and public second, the same order the ItemPairModel
                 // constructor reads back.
-                items.Add(new ItemPair(new VirtualItem(pairModell.LocalItem.PrimaryID, pairModell.LocalItem.SecondaryID, LocalFolder.ToIFolderAsync()),
-                    new VirtualItem(pairModell.PublicItem.PrimaryID, pairModell.PublicItem.SecondaryID, PublicFolder.ToIFolderAsync())));
+                items.Add(new ItemPair(new VirtualItem(pairModel.LocalItem.PrimaryID, pairModel.LocalItem.SecondaryID, LocalFolder.ToIFolderAsync()),
+                    new VirtualItem(pairModel.PublicItem.PrimaryID, pairModel.PublicItem.SecondaryID, PublicFolder.ToIFolderAsync())));
             }
 
             return items;
