@@ -46,7 +46,7 @@ namespace LORVETRO.Sync2.PublicFolderSync
             // Only a concrete SyncFolder can be turned into a model; any other ISyncFolder gives
             // null.
             if (syncFolder is SyncFolder sync)
-                return new SyncFolderModel(syncFolder as SyncFolder);
+                return new SyncFolderModel(sync);
 
             return null;
         }
@@ -128,7 +128,7 @@ namespace LORVETRO.Sync2.PublicFolderSync
                 consolidatedItems.Add(itemPair);
             }
 
-            return consolidatedItems.ToList();
+            return consolidatedItems;
         }
 
         public static List<SyncFolderModel> ToSyncFolderModelList(this IEnumerable<ISyncFolder> syncFolders)

@@ -34,16 +34,13 @@ namespace LORVETRO.Sync2.PublicFolderSync
         }
         public object ExecutionFunc()
         {
-            PublicFolder.Interfaces.IItem item1 = null;
-            PublicFolder.Interfaces.IItem temp = null;
-            var p1Task = check.Invoke(model.LocalItem, localEntries, localModel);
-            temp = p1Task;
+            PublicFolder.Interfaces.IItem publicItem = null;
+            var localItem = check.Invoke(model.LocalItem, localEntries, localModel);
             // The public side is resolved only when the local side succeeded; a null on either
             // side throws instead of returning a half pair.
-            if (p1Task != null && (item1 = check.Invoke(model.PublicItem, publicEntries, publicModel)) != null)
+            if (localItem != null && (publicItem = check.Invoke(model.PublicItem, publicEntries, publicModel)) != null)
             {
-                var pair = new PublicFolder.Interfaces.ItemPair(temp, item1, model.ID);
-                return pair;
+                return new PublicFolder.Interfaces.ItemPair(localItem, publicItem, model.ID);
             }
             throw new ArgumentNullException("Failed to create a pair");
         }

@@ -23,13 +23,10 @@ namespace LORVETRO.Sync2.PublicFolderSync.Helper
 
 			// The folder is loaded on the scheduler behind RDOLoader.STATaskSheduler rather than
 			// on the calling thread.
-			var result = await RDOLoader.STATaskSheduler.Factory.StartNew(() =>
+			return await RDOLoader.STATaskSheduler.Factory.StartNew(() =>
 			{
-				IFolder folder;
-				folder = RDOFolderByIdProvider.GetIFolderByEntryId(entryId, storeId, Guid.NewGuid(), null);
-				return folder;
+				return RDOFolderByIdProvider.GetIFolderByEntryId(entryId, storeId, Guid.NewGuid(), null);
 			});
-			return result;
 
 		}
 
