@@ -31,7 +31,7 @@ namespace LORVETRO.Sync2.PublicFolderSync
                   .Factory
                   .StartNew(() =>
                   {
-                      var itemPairs = GetPairedItems2Async(syncFolderModel.ItemPairsModel, syncFolderModel.LocalFolder, syncFolderModel.PublicFolder);
+                      var itemPairs = GetPairedItemsFromEntries(syncFolderModel.ItemPairsModel, syncFolderModel.LocalFolder, syncFolderModel.PublicFolder);
 
                       return (ISyncFolder)new SyncFolder(syncFolderModel.ID,
                           syncFolderModel.LocalFolder.ToIFolderAsync(),
@@ -75,7 +75,7 @@ namespace LORVETRO.Sync2.PublicFolderSync
             }
         }
 
-        private static List<ItemPair> GetPairedItemsAsync(ICollection<ItemPairModel> itemPairsModels, FolderModel localModel, FolderModel publicModel)
+        private static List<ItemPair> GetPairedItems(ICollection<ItemPairModel> itemPairsModels, FolderModel localModel, FolderModel publicModel)
         {
             var consolidatedItems = new List<ItemPair>();
 
@@ -98,7 +98,7 @@ namespace LORVETRO.Sync2.PublicFolderSync
         /// one lookup per item, which keeps loading fast. Each side becomes a VirtualItem: with
         /// name, type and current date when it is still found, otherwise the short form.
         /// </summary>
-        private static List<ItemPair> GetPairedItems2Async(IEnumerable<ItemPairModel> itemPairsModels, FolderModel localModel, FolderModel publicModel)
+        private static List<ItemPair> GetPairedItemsFromEntries(IEnumerable<ItemPairModel> itemPairsModels, FolderModel localModel, FolderModel publicModel)
         {
             var localFolder = localModel.GetFullFolder;
             var publicFolder = publicModel.GetFullFolder;
